@@ -1,0 +1,8 @@
+namespace BelreTra.ProxyService
+{
+    public enum AppState
+    {
+        Started,
+        Stoped
+    }
+}
