@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using BelreTra.Loger;
+using BelreTra.ProxyService;
 
 namespace BelreTra.ProxyConfig
 {
@@ -14,7 +15,7 @@ namespace BelreTra.ProxyConfig
         /// Null until the first search, and replaced on every search, so lookups see only the
         /// latest results.
         /// </summary>
-        List<NetDevice> list_netdevice = null;
+        List<ProxyService.NetDevice> list_netdevice = null;
         String CONFIG_PATH = AppDomain.CurrentDomain.BaseDirectory + "Proxy.config";
 
         public Search()
@@ -32,7 +33,7 @@ namespace BelreTra.ProxyConfig
             }
             ListViewItem item = info.Item;
             // The first column holds the device ID, used as the key back into the search results.
-            NetDevice device = listFind(item.SubItems[0].Text);
+            ProxyService.NetDevice device = listFind(item.SubItems[0].Text);
             IPInfo ipinfo = new IPInfo();
             ipinfo.device = device;
             ipinfo.ShowDialog();
@@ -53,7 +54,7 @@ namespace BelreTra.ProxyConfig
             listDevice.Items.Clear();
             if (list_netdevice.Count > 0)
             {
-                foreach (NetDevice dev in list_netdevice)
+                foreach (ProxyService.NetDevice dev in list_netdevice)
                 {
                     ListViewItem item = listDevice.Items.Add(dev.F_DevId);
                     item.SubItems.Add(dev.F_TermId.ToString());
@@ -95,11 +96,11 @@ namespace BelreTra.ProxyConfig
         /// Returns the first device with a matching ID, or null when nothing matches or no search
         /// has run.
         /// </summary>
-        private NetDevice listFind(String devid)
+        private ProxyService.NetDevice listFind(String devid)
         {
             if (list_netdevice != null && list_netdevice.Count > 0)
             {
-                foreach(NetDevice dev in list_netdevice)
+                foreach(ProxyService.NetDevice dev in list_netdevice)
                 {
                     if (dev.F_DevId.Equals(devid))
                     {
@@ -119,7 +120,7 @@ namespace BelreTra.ProxyConfig
             }
 
             String devid = listDevice.SelectedItems[0].Text;
-            NetDevice device = listFind(devid);
+            ProxyService.NetDevice device = listFind(devid);
             if (device == null)
             {
                 return;
@@ -180,7 +181,7 @@ namespace BelreTra.ProxyConfig
             }
 
             String devid = listDevice.SelectedItems[0].Text;
-            NetDevice device = listFind(devid);
+            ProxyService.NetDevice device = listFind(devid);
             if (device == null)
             {
                 return;

@@ -1,5 +1,4 @@
 using BelreTra.Loger;
-using BelreTra.Protocol.Model;
 using BelreTra.Socket;
 using BelreTra.UsbProtocol.Protocol;
 using PrintHelper;
@@ -131,7 +130,7 @@ namespace BelreTra.ProxyService
                             {
                                 RechTicketEntity ntity = JsonToObject<RechTicketEntity>(cmd.cmdData);
                                 string ret = "";
-                                PrintHelper.PrintHelper helper = new PrintHelper.PrintHelper();
+                                PrintHelper helper = new PrintHelper();
 
                                 if (helper.PrintRechTicket(ntity, ref ret))
                                 {
@@ -164,7 +163,7 @@ namespace BelreTra.ProxyService
                             {
                                 WithTicketEntity ntity = JsonToObject<WithTicketEntity>(cmd.cmdData);
                                 string ret = "";
-                                PrintHelper.PrintHelper helper = new PrintHelper.PrintHelper();
+                                PrintHelper helper = new PrintHelper();
 
                                 if (helper.PrintWithTicket(ntity, ref ret))
                                 {
@@ -197,7 +196,7 @@ namespace BelreTra.ProxyService
                             {
                                 ConsTicketEntity ntity = JsonToObject<ConsTicketEntity>(cmd.cmdData);
                                 string ret = "";
-                                PrintHelper.PrintHelper helper = new PrintHelper.PrintHelper();
+                                PrintHelper helper = new PrintHelper();
 
                                 if (helper.PrintConsTicket(ntity, ref ret))
                                 {

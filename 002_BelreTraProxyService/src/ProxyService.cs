@@ -2,7 +2,6 @@ using BelreTra.Loger;
 using BelreTra.Socket;
 using BelreTra.UsbProtocol.Protocol.Proxy;
 using BelreTra.UsbProtocol.Protocol.UsbDev.TelveZo;
-using BelreTra.UsbProtocol.Protocol.UsbDev.PosDev;
 using BelreTra.Util;
 using System;
 using System.Collections.Concurrent;
@@ -25,7 +24,7 @@ namespace BelreTra.ProxyService
         /// <summary>
         /// 配置文件
         /// </summary>
-        private string CONFIG_PATH = AppDomain.CurrentDomain.BaseDirectory + "Proxy.config";
+        private string CONFIG_PATH = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Proxy.config");
 
         public static string VERSION = "3"; //软件版本
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using BelreTra.Util;
-using BelreTra.Util.DataConvert;
 
 namespace BelreTra.UsbProtocol.Protocol.UsbDev
 {
@@ -78,6 +77,11 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
         private const Int32 PURGE_TXCLEAR = 0x0004;
         private const Int32 PURGE_RXCLEAR = 0x0008;
 
+        /// <summary>
+        /// 磁盘设备接口类(GUID_DEVINTERFACE_DISK)
+        /// </summary>
+        internal static readonly Guid DiskGuid = new Guid(0x53F56307, 0xB6BF, 0x11D0, 0x94, 0xF2, 0x00, 0xA0, 0xC9, 0x1E, 0xFB, 0x8B);
+
         #endregion
 
         /// <summary>
@@ -128,7 +132,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
                 SetupDiGetDeviceInterfaceDetail(oDeviceInfoSet, ref oInterface, rgDetailData, iBufferSize, ref iBufferSize, tDevinfoData);
 
                 // The device path string starts right after the 4-byte cbSize field.
-                IntPtr pDevicePathName = (IntPtr)((Int32)rgDetailData + 4);
+                IntPtr pDevicePathName = IntPtr.Add(rgDetailData, 4);
                 String sDevicePath = Marshal.PtrToStringAuto(pDevicePathName);
 
                 // Matches a "tens.units" pair built from lDeviceType, e.g. 12 gives "1.2"; only
@@ -335,7 +339,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
         internal static bool USBConnect(int DeviceType)
         {
             // This interface class is both enumerated and matched in UDisk_FindDevice.
-            Guid HidGuid = new Guid(0x53F56307, 0xB6BF, 0x11D0, 0x94, 0xF2, 0x00, 0xA0, 0xC9, 0x1E, 0xFB, 0x8B);
+            Guid HidGuid = DiskGuid;
 
             Int32 li_HidDevice = UDisk_FindDevice(DeviceType, HidGuid);
 

@@ -25,6 +25,18 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
         public short snDevicePath;
     }
 
+    /// <summary>
+    /// SP_DEVINFO_DATA; a class, so it is passed as a pointer.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public class DEVINFO_DATA
+    {
+        public int cbSize;
+        public Guid classGuid;
+        public int devInst;
+        public IntPtr reserved;
+    }
+
     public enum DIGCF
     {
         DIGCF_DEFAULT = 0x00000001,

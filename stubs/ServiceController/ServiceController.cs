@@ -1,0 +1,111 @@
+// Stands in for System.ServiceProcess.ServiceController, which Mono on Linux does not implement (no Windows SCM):
+// "ProxyService" is BelreTra.ProxyService.exe run by mono-service, whose pid is kept in ProxyService.lock beside it.
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace System.ServiceProcess
+{
+    public enum ServiceControllerStatus
+    {
+        Stopped = 1, StartPending = 2, StopPending = 3, Running = 4, ContinuePending = 5, PausePending = 6, Paused = 7
+    }
+
+    public class ServiceController
+    {
+        private readonly string name, dir, exe, lockFile;
+        private ServiceControllerStatus? status;
+
+        public ServiceController(string name)
+        {
+            if (name != "ProxyService")
+            {
+                throw new InvalidOperationException("Service " + name + " was not found on computer '.'.");
+            }
+            this.name = name;
+            dir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
+            exe = Path.Combine(dir, "BelreTra.ProxyService.exe");
+            lockFile = Path.Combine(dir, "ProxyService.lock");
+        }
+
+        public ServiceControllerStatus Status
+        {
+            get
+            {
+                if (status == null)
+                {
+                    status = LiveStatus();
+                }
+                return status.Value;
+            }
+        }
+
+        public void Start()
+        {
+            if (LivePid() != 0)
+            {
+                throw new InvalidOperationException("Cannot start service " + name + ": it is already running.");
+            }
+            // mono-service creates its lock file exclusively and silently quits if one exists; a killed service leaves it stale.
+            File.Delete(lockFile);
+            Run("mono-service", "-l:" + lockFile + " -d:" + dir + " " + exe);
+        }
+
+        public void Stop()
+        {
+            int pid = LivePid();
+            if (pid == 0)
+            {
+                throw new InvalidOperationException("Cannot stop service " + name + ": it is not running.");
+            }
+            Run("kill", "-TERM " + pid);
+        }
+
+        public void WaitForStatus(ServiceControllerStatus desiredStatus)
+        {
+            while ((status = LiveStatus()) != desiredStatus)
+            {
+                Thread.Sleep(250);
+            }
+        }
+
+        private ServiceControllerStatus LiveStatus()
+        {
+            return LivePid() != 0 ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped;
+        }
+
+        // Pid from the lock file if that process lives and is this service (a stale lock file or a reused pid counts as stopped).
+        private int LivePid()
+        {
+            try
+            {
+                int pid;
+                if (!int.TryParse(File.ReadAllText(lockFile).Trim(), out pid) || pid <= 0)
+                {
+                    return 0;
+                }
+                return File.ReadAllText("/proc/" + pid + "/cmdline").Contains(exe) ? pid : 0;
+            }
+            catch (IOException)
+            {
+                return 0;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return 0;
+            }
+        }
+
+        private static void Run(string file, string args)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false }))
+            {
+                p.WaitForExit();
+                if (p.ExitCode != 0)
+                {
+                    throw new InvalidOperationException(file + " " + args + " failed with exit code " + p.ExitCode + ".");
+                }
+            }
+        }
+    }
+}
