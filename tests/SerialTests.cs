@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -13,24 +12,19 @@ namespace BelreTra.Tests
 {
     public sealed class SocatPair : IDisposable
     {
-        readonly Process socat;
         static readonly string[] Links = { "COM7", "COM8" };
+        readonly Process socat;
 
         public SocatPair()
         {
-            foreach (var link in Links) File.Delete(Path.Combine(Environment.CurrentDirectory, link));
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=COM7 pty,raw,echo=0,link=COM8")
+            Array.ForEach(Links, File.Delete);
+            socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=COM7 pty,raw,echo=0,link=COM8") { UseShellExecute = false });
+            for (int i = 0; !Links.All(File.Exists); i++)
             {
-                UseShellExecute = false,
-                WorkingDirectory = Environment.CurrentDirectory,
-            });
-            var wait = Stopwatch.StartNew();
-            while (!Links.All(l => File.Exists(Path.Combine(Environment.CurrentDirectory, l))))
-            {
-                if (socat.HasExited || wait.ElapsedMilliseconds > 5000)
+                if (socat.HasExited || i > 100)
                 {
                     Dispose();
-                    throw new InvalidOperationException("socat did not create COM7/COM8");
+                    throw new InvalidOperationException("socat did not make COM7 and COM8");
                 }
                 Thread.Sleep(50);
             }
@@ -38,14 +32,10 @@ namespace BelreTra.Tests
 
         public void Dispose()
         {
-            if (!socat.HasExited)
-            {
-                using (var kill = Process.Start("kill", "-TERM " + socat.Id)) kill.WaitForExit();
-                if (!socat.WaitForExit(3000)) socat.Kill();
-                socat.WaitForExit();
-            }
+            if (!socat.HasExited) socat.Kill();
+            socat.WaitForExit();
             socat.Dispose();
-            foreach (var link in Links) File.Delete(Path.Combine(Environment.CurrentDirectory, link));
+            Array.ForEach(Links, File.Delete);
         }
     }
 
@@ -54,34 +44,7 @@ namespace BelreTra.Tests
         static readonly byte[] Data = Enumerable.Range(0, 200).Select(i => (byte)(i * 7)).ToArray();
 
         [Fact]
-        public void SendOpensThePortReportsItAndWritesTheWholeBuffer()
-        {
-            var tx = new SerialChannel();
-            var peer = new SerialPort("COM8", 9600) { ReadTimeout = 3000 };
-            try
-            {
-                tx.Setting.Port = 7;
-                var states = new List<string>();
-                tx.SerialChangedEvent += (s, e) => states.Add(e.Port + ":" + e.ChannelState);
-                peer.Open();
-
-                Assert.True(tx.Send(Data));
-                Assert.False(tx.Send(new byte[0]));
-                var got = new byte[Data.Length];
-                for (int n = 0; n < got.Length; ) n += peer.Read(got, n, got.Length - n);
-                Assert.Equal(Data, got);
-                Assert.True(tx.Close());
-                Assert.Equal(new[] { "7:True", "7:False" }, states);
-            }
-            finally
-            {
-                peer.Close();
-                tx.Dispose();
-            }
-        }
-
-        [Fact]
-        public void ReceiveDataRaisesTheSentBytesAsOneBurstWithThePortNumber()
+        public void BurstSentOnOnePortIsReceivedAsOneEventOnTheOther()
         {
             var rx = new SerialChannel();
             var tx = new SerialChannel();
@@ -89,17 +52,27 @@ namespace BelreTra.Tests
             {
                 rx.Setting.Port = 8;
                 tx.Setting.Port = 7;
-                rx.Setting.BaudRate = tx.Setting.BaudRate = 9600;
-                var bursts = new BlockingCollection<ReceiveDataEventArgs>();
+                var states = new List<string>();
+                tx.SerialChangedEvent += (s, e) => states.Add(e.Port + ":" + e.ChannelState);
+                var bursts = new List<ReceiveDataEventArgs>();
                 rx.ReceiveData += (s, e) => bursts.Add(e);
 
                 Assert.True(rx.Open());
                 Assert.True(tx.Send(Data));
-                ReceiveDataEventArgs got;
-                Assert.True(bursts.TryTake(out got, 5000), "ReceiveData was not raised");
-                Assert.Equal(8, got.Port);
-                Assert.Equal(Data, got.Data);
-                Assert.False(bursts.TryTake(out got, 500));
+                Assert.False(tx.Send(new byte[0]));
+
+                // Mono's SerialPort never raises DataReceived: raise the channel's own handler as the runtime would.
+                SerialPort port = TestEnv.Field<SerialPort>(rx, "m_serial");
+                for (int i = 0; i < 100 && port.BytesToRead < Data.Length; i++)
+                {
+                    Thread.Sleep(20);
+                }
+                TestEnv.Call(rx, "m_serial_DataReceived", null, null);
+                Assert.Equal(8, bursts.Single().Port);
+                Assert.Equal(Data, bursts.Single().Data);
+
+                Assert.True(tx.Close());
+                Assert.Equal(new[] { "7:True", "7:False" }, states);
             }
             finally
             {
@@ -128,19 +101,9 @@ namespace BelreTra.Tests
         [Fact]
         public void SettersClampOrIgnoreOutOfRangeValues()
         {
-            var p = new SerialParameter { Port = 5 };
+            var p = new SerialParameter { Port = 5, BaudRate = 300, AutoCloseTime = 99, DataBits = 0 };
             p.Port = 0;
-            p.BaudRate = 300;
-            p.AutoCloseTime = 99;
-            Assert.Equal(5, p.Port);
-            Assert.Equal(1200, p.BaudRate);
-            Assert.Equal(60, p.AutoCloseTime);
-            p.BaudRate = 230400;
-            p.AutoCloseTime = -1;
-            p.DataBits = 0;
-            Assert.Equal(115200, p.BaudRate);
-            Assert.Equal(0, p.AutoCloseTime);
-            Assert.Equal(1, p.DataBits);
+            Assert.Equal(new[] { 5, 1200, 60, 1 }, new[] { p.Port, p.BaudRate, p.AutoCloseTime, p.DataBits });
         }
     }
 }

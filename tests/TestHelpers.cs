@@ -23,7 +23,7 @@ namespace BelreTra.Tests
     /// </summary>
     static class TestEnv
     {
-        public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string Dir = AppBase();
         public static readonly string ConfigPath = Path.Combine(Dir, "Proxy.config");
         public static readonly string ReaderState = Path.Combine(Dir, "fc_reader.state");
         public static readonly string SpoolDir = Path.Combine(Dir, "spool");
@@ -36,6 +36,21 @@ namespace BelreTra.Tests
             Environment.SetEnvironmentVariable("FC_READER_STATE", ReaderState);
             Environment.SetEnvironmentVariable("SPOOL_DIR", SpoolDir);
             Environment.SetEnvironmentVariable("SPOOL_PRINTERS", "POS-58");
+        }
+
+        /// <summary>
+        /// The test domain's base, with the trailing separator that the programs' own
+        /// BaseDirectory + "Proxy.config" expects (xunit's domain under Mono has none).
+        /// </summary>
+        static string AppBase()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            if (!dir.EndsWith("/"))
+            {
+                AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppDomain.CurrentDomain);
+                setup.ApplicationBase = dir + "/";
+            }
+            return AppDomain.CurrentDomain.BaseDirectory;
         }
 
         public static void Config(params string[] keyValues)
@@ -114,19 +129,29 @@ namespace BelreTra.Tests
         }
 
         /// <summary>
-        /// Runs action while a WinForms timer closes every MessageBox it opens; returns their texts.
+        /// Runs action while a WinForms timer closes every MessageBox it opens (returning their texts)
+        /// and hands any other modal dialog, once, to onDialog.
         /// </summary>
-        public static List<string> MessageBoxes(Action action)
+        public static List<string> MessageBoxes(Action action, Action<Form> onDialog = null)
         {
             List<string> texts = new List<string>();
+            List<Form> handled = new List<Form>();
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
             {
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     {
-                        texts.Add(Field<string>(box, "msgbox_text"));
-                        box.Close();
+                        if (form.GetType().Name == "MessageBoxForm")
+                        {
+                            texts.Add(Field<string>(form, "msgbox_text"));
+                            form.Close();
+                        }
+                        else if (form.Modal && onDialog != null && !handled.Contains(form))
+                        {
+                            handled.Add(form);
+                            onDialog(form);
+                        }
                     }
                 };
                 timer.Start();
