@@ -9,7 +9,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev.TelveZo
     public static class FCBusiness
     {
         /// <summary>
-        /// 铃声命令
+        /// 铃声命令(读银行号命令为4111)
         /// </summary>
         public const ushort FC_CMD_RING = 0x1001;
 
@@ -17,11 +17,6 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev.TelveZo
         /// 寻卡命令
         /// </summary>
         public const ushort FC_CMD_CARD = 0x1002;
-
-        /// <summary>
-        /// 读银行号命令
-        /// </summary>
-        public const ushort FC_CMD_BANKNO = 4111;
 
         /// <summary>
         /// 打开读卡器，返回句柄(大于0成功)
