@@ -25,9 +25,16 @@ namespace BelreTra.Loger
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
             lock (_lock)
             {
-                Directory.CreateDirectory(dir);
-                File.AppendAllText(Path.Combine(dir, DateTime.Now.ToString("yyyyMMdd") + ".log"),
-                    DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + msg + Environment.NewLine);
+                try
+                {
+                    Directory.CreateDirectory(dir);
+                    File.AppendAllText(Path.Combine(dir, DateTime.Now.ToString("yyyyMMdd") + ".log"),
+                        DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + msg + Environment.NewLine);
+                }
+                catch
+                {
+                    // 日志写不进（被别的进程占用、目录无权限）时不影响调用方
+                }
             }
         }
     }
