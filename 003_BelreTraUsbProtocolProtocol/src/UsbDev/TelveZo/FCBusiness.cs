@@ -9,7 +9,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev.TelveZo
     public static class FCBusiness
     {
         /// <summary>
-        /// 铃声命令(读银行号命令为4111)
+        /// 铃声命令
         /// </summary>
         public const ushort FC_CMD_RING = 0x1001;
 
