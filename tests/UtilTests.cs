@@ -106,8 +106,8 @@ namespace BelreTra.Tests
         {
             using (var des = TripleDES.Create())
             {
-                des.Key = Encoding.ASCII.GetBytes("ABCDEFGH20120215");
-                des.IV = Encoding.ASCII.GetBytes("20120215");
+                des.Key = ConvertHelper.HexStringToBytes(Key);
+                des.IV = ConvertHelper.HexStringToBytes(Iv);
                 des.Mode = mode;
                 des.Padding = PaddingMode.Zeros;
                 return BitConverter.ToString(des.CreateEncryptor().TransformFinalBlock(data, 0, data.Length)).Replace("-", "");
