@@ -4,28 +4,20 @@ namespace BelreTra.Socket
 {
     public enum HandleResult
     {
-        Ok,
-        Ignore,
-        Error
+        Ok
     }
 
     public enum SocketOperation
     {
-        Unknown,
-        Connect,
-        Send,
-        Receive,
-        Close
+        Send = 2,
+        Receive = 3
     }
 
     public enum WSOpcode : byte
     {
-        Cont = 0,
         Text = 1,
         Binary = 2,
-        Close = 8,
-        Ping = 9,
-        Pong = 10
+        Close = 8
     }
 
     public class WSMessageState
