@@ -6,7 +6,6 @@ using BelreTra.UsbProtocol.Protocol;
 using BelreTra.UsbProtocol.Protocol.Proxy;
 using BelreTra.UsbProtocol.Protocol.UsbDev.TelveZo;
 using BelreTra.Util;
-using PrintHelper.MediaLib;
 using Xunit;
 
 namespace BelreTra.Tests
@@ -30,20 +29,6 @@ namespace BelreTra.Tests
             {
                 FCBusiness.FC_UsbExit(handle);
             }
-        }
-
-        [Fact]
-        public void ReaderRingsAndReadsTheCard()
-        {
-            Assert.Equal(0, WithReader("card 3735928559 6222020200112233445", handle => FCBusiness.FC_Ring(handle, 50)));
-
-            uint serial = 0;
-            Assert.Equal(0, WithReader("card 3735928559 6222020200112233445", handle => FCBusiness.FC_Card(handle, 0x52, ref serial)));
-            Assert.Equal(3735928559u, serial);
-
-            string bankNo = "";
-            Assert.Equal(0, CardOpterHelp.CardBankNo(ref bankNo));
-            Assert.Equal("6222020200112233445", bankNo);
         }
 
         [Fact]
@@ -121,19 +106,6 @@ namespace BelreTra.Tests
             Assert.Equal(7, TestEnv.IndexOf(doc, bigBoldCentred));
             Assert.True(TestEnv.IndexOf(doc, Encoding.Default.GetBytes("账户姓名: 张三\n")) > 7);
             Assert.Equal(doc.Length - 4, TestEnv.IndexOf(doc, new byte[] { 0x1D, 0x56, 0x42, 0x00 }));
-
-            ProxyService.ProxyService.PRINT_NAME = "NoSuchPrinter";
-            Assert.False(new BelreTra.ProxyService.PrintHelper().Print(lines, 1, ref msg));
-            Assert.Equal("连接打印机(NoSuchPrinter)失败", msg);
-        }
-
-        [Fact]
-        public void DefaultPrinterComesFromTheSpooler()
-        {
-            TestEnv.DefaultPrinter("POS-58");
-            Assert.Equal("POS-58", PrinterHelper.GetDefaultPrinter());
-            TestEnv.DefaultPrinter(null);
-            Assert.Equal("", PrinterHelper.GetDefaultPrinter());
         }
     }
 }

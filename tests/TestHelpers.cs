@@ -16,6 +16,8 @@ using BelreTra.Util;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BelreTra.Tests
 {
     /// <summary>
