@@ -35,6 +35,13 @@ namespace BelreTra.Tests
                 JObject unknown = RunningService.Ws("NO_SUCH_CMD");
                 Assert.Equal("255", (string)unknown["retCode"]);
                 Assert.Equal("错误的命令号", (string)unknown["retMsg"]);
+
+                // The API answers on this machine's loopback only, not on its LAN address.
+                IPAddress lan = Dns.GetHostAddresses(Dns.GetHostName()).First(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a));
+                using (TcpClient other = new TcpClient())
+                {
+                    Assert.Throws<SocketException>(() => other.Connect(lan, 14445));
+                }
             }
         }
 
@@ -108,7 +115,9 @@ namespace BelreTra.Tests
         [InlineData("PRINT_CONS_TICKET", "\"devNo\":12,\"type\":\"金额消费\",\"dateTime\":\"2026-12-14 10:00:00\",\"payType\":\"一卡通\",\"payAmt\":1500,\"balance\":8800", "支付金额: RMB 15.00 元")]
         public void PrintsTicketsOnTheConfiguredPrinter(string cmdKey, string fields, string amountLine)
         {
-            string ticket = "{\"headRow\":\"一卡通\",\"endRow\":\"谢谢惠顾\",\"accNo\":42,\"name\":\"张三\"," + fields + "}";
+            // A footer wider than the 32-byte line is printed as it is.
+            const string endRow = "谢谢惠顾，欢迎再次光临本校一卡通服务中心";
+            string ticket = "{\"headRow\":\"一卡通\",\"endRow\":\"" + endRow + "\",\"accNo\":42,\"name\":\"张三\"," + fields + "}";
             using (new RunningService("PRINT_ISAPP", "true", "PRINT_NAME", "POS-58"))
             {
                 JObject answer = RunningService.Ws(cmdKey, ticket);
@@ -116,6 +125,7 @@ namespace BelreTra.Tests
                 byte[] doc = TestEnv.LastDocument();
                 Assert.True(TestEnv.IndexOf(doc, Encoding.Default.GetBytes("账户编号: 0000000042")) > 0);
                 Assert.True(TestEnv.IndexOf(doc, Encoding.Default.GetBytes(amountLine)) > 0);
+                Assert.True(TestEnv.IndexOf(doc, Encoding.Default.GetBytes(endRow + "\n")) > 0);
             }
         }
 

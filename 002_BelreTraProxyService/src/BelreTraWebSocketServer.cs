@@ -142,7 +142,7 @@ namespace BelreTra.ProxyService
                                     entity.retCode = 255;
                                     entity.retMsg = ret;
                                 }
-                                retData = "{\"retCode\":\"" + entity.retCode + "\", \"retMsg\":\"" + entity.retMsg + "\"}";
+                                retData = "{\"retCode\":\"" + entity.retCode + "\", \"retMsg\":" + ObjectToJson(entity.retMsg) + "}";
                                 data = Encoding.UTF8.GetBytes(retData);
                                 wsServer.SendWSMessage(connId, state, data);
                             }
@@ -175,7 +175,7 @@ namespace BelreTra.ProxyService
                                     entity.retCode = 255;
                                     entity.retMsg = ret;
                                 }
-                                retData = "{\"retCode\":\"" + entity.retCode + "\", \"retMsg\":\"" + entity.retMsg + "\"}";
+                                retData = "{\"retCode\":\"" + entity.retCode + "\", \"retMsg\":" + ObjectToJson(entity.retMsg) + "}";
                                 data = Encoding.UTF8.GetBytes(retData);
                                 wsServer.SendWSMessage(connId, state, data);
                             }
@@ -208,7 +208,7 @@ namespace BelreTra.ProxyService
                                     entity.retCode = 255;
                                     entity.retMsg = ret;
                                 }
-                                retData = "{\"retCode\":\"" + entity.retCode + "\", \"retMsg\":\"" + entity.retMsg + "\"}";
+                                retData = "{\"retCode\":\"" + entity.retCode + "\", \"retMsg\":" + ObjectToJson(entity.retMsg) + "}";
                                 data = Encoding.UTF8.GetBytes(retData);
                                 wsServer.SendWSMessage(connId, state, data);
                             }
@@ -420,6 +420,7 @@ namespace BelreTra.ProxyService
             catch (System.Exception ex)
             {
                 LogHelper.WriteLogError(ex);
+                wsServer.SendWSMessage(connId, wsServer.GetWSMessageState(connId), Encoding.UTF8.GetBytes("{\"retCode\":\"255\", \"retMsg\":" + ObjectToJson(ex.Message) + "}"));
             }
             return HandleResult.Ok;
         }

@@ -148,9 +148,8 @@ namespace BelreTra.ProxyService
             printTxt = "账户编号: " + ticket.accNo.ToString().PadLeft(10,'0');
             // Lines are padded to 32 bytes in the ANSI code page, not 32 characters, so a CJK
             // character counts as two. Example: "账户编号: " is 10 bytes, plus 10 digits makes 20, so
-            // 12 spaces are added. Text already wider than 32 bytes gives a negative length and
-            // Substring throws.
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            // 12 spaces are added. Text already wider than 32 bytes gets no padding.
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -159,9 +158,9 @@ namespace BelreTra.ProxyService
                 FontSize = 1,
                 AlignMode = 1
             });
-            // A long name can push the line past 32 bytes, and the padding below then throws.
+            // A long name can push the line past 32 bytes; it is then printed without padding.
             printTxt = "账户姓名: " + ticket.name;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -171,7 +170,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "操 作 员: " + ticket.operatorId;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -181,7 +180,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "操作时间: " + ticket.operatorTime;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -198,7 +197,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "支付方式: " + ticket.payType;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -210,7 +209,7 @@ namespace BelreTra.ProxyService
             // Amounts are stored in fen and shown in yuan with two decimals; 12345 prints as
             // 123.45.
             printTxt = String.Format("充值金额: RMB {0} 元" ,(((double)ticket.rechAmt) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -220,7 +219,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("赠送金额: RMB {0} 元", (((double)ticket.giveAmt) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -237,7 +236,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("自助钱包: RMB {0} 元", (((double)ticket.balanceP) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -247,7 +246,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("补助钱包: RMB {0} 元", (((double)ticket.balanceB) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -257,7 +256,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("赠送钱包: RMB {0} 元", (((double)ticket.balanceG) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -269,7 +268,7 @@ namespace BelreTra.ProxyService
             // The total is the sum of the three wallets, added before the division by 100; 100 +
             // 250 + 0 prints 3.50.
             printTxt = String.Format("账户余额: RMB {0} 元", (((double)(ticket.balanceP + ticket.balanceB + ticket.balanceG)) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -297,7 +296,7 @@ namespace BelreTra.ProxyService
             // The footer is right-aligned: the spaces go in front, so the text ends at the 32-byte
             // edge.
             printTxt = ticket.endRow;
-            printTxt = nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length) + printTxt;
+            printTxt = nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length)) + printTxt;
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -379,7 +378,7 @@ namespace BelreTra.ProxyService
             // Same 32-byte layout as the top-up receipt; the account number is zero-padded to 10
             // digits.
             printTxt = "账户编号: " + ticket.accNo.ToString().PadLeft(10, '0');
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -389,7 +388,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "账户姓名: " + ticket.name;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -399,7 +398,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "操 作 员: " + ticket.operatorId;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -409,7 +408,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "操作时间: " + ticket.operatorTime;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -427,7 +426,7 @@ namespace BelreTra.ProxyService
             });
             // Amounts are in fen; withAmt 5000 prints as 50.00.
             printTxt = String.Format("取款金额: RMB {0} 元", (((double)ticket.withAmt) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -437,7 +436,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("赠送清零: RMB {0} 元", (((double)ticket.giveClearAmt) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -454,7 +453,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("自助钱包: RMB {0} 元", (((double)ticket.balanceP) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -464,7 +463,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("补助钱包: RMB {0} 元", (((double)ticket.balanceB) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -474,7 +473,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("赠送钱包: RMB {0} 元", (((double)ticket.balanceG) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -485,7 +484,7 @@ namespace BelreTra.ProxyService
             });
             // The balance is the sum of the three wallet fields, in fen, divided by 100 only once.
             printTxt = String.Format("账户余额: RMB {0} 元", (((double)(ticket.balanceP + ticket.balanceB + ticket.balanceG)) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -510,10 +509,10 @@ namespace BelreTra.ProxyService
                 FontSize = 1,
                 AlignMode = 1
             });
-            // The footer is right-aligned to 32 bytes; a footer longer than 32 bytes makes
-            // Substring throw.
+            // The footer is right-aligned to 32 bytes; a footer longer than 32 bytes is printed
+            // as it is.
             printTxt = ticket.endRow;
-            printTxt = nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length) + printTxt;
+            printTxt = nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length)) + printTxt;
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -592,7 +591,7 @@ namespace BelreTra.ProxyService
             // Same layout rules as the other receipts: 32-byte lines, with the account number
             // zero-padded to 10 digits.
             printTxt = "账户编号: " + ticket.accNo.ToString().PadLeft(10, '0');
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -602,7 +601,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "账户姓名: " + ticket.name;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -612,9 +611,9 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             // Device, type and time values are printed as given; any of them wider than the
-            // remaining bytes makes the padding throw.
+            // remaining bytes gets no padding.
             printTxt = "交易设备: " + ticket.devNo;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -624,7 +623,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "交易类型: " + ticket.type;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -634,7 +633,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "交易时间: " + ticket.dateTime;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -651,7 +650,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = "支付方式: " + ticket.payType;
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -661,7 +660,7 @@ namespace BelreTra.ProxyService
                 AlignMode = 1
             });
             printTxt = String.Format("支付金额: RMB {0} 元", (((double)ticket.payAmt) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -679,7 +678,7 @@ namespace BelreTra.ProxyService
             });
             // This receipt prints the single balance field, in fen, rather than a sum of wallets.
             printTxt = String.Format("账户余额: RMB {0} 元", (((double)ticket.balance) / 100).ToString("0.00"));
-            printTxt += nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length);
+            printTxt += nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length));
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {
@@ -706,7 +705,7 @@ namespace BelreTra.ProxyService
             });
             // The footer is right-aligned by putting the spaces in front of it.
             printTxt = ticket.endRow;
-            printTxt = nullTxt.Substring(0, 32 - Encoding.Default.GetBytes(printTxt).Length) + printTxt;
+            printTxt = nullTxt.Substring(0, Math.Max(0, 32 - Encoding.Default.GetBytes(printTxt).Length)) + printTxt;
             printTxt += "\n";
             listPrint.Add(new PrintFormat()
             {

@@ -104,7 +104,7 @@ namespace BelreTra.ProxyService
             if (PRINT_NULLROW == 0) { PRINT_NULLROW = 2; } //默认为2
 
             //启动WebSocket
-            websocket.Run("0.0.0.0", 14445);
+            websocket.Run("127.0.0.1", 14445);
 
             // The WebSocket server is already running at this point, so it stays available even
             // when the server address is missing; only the reconnect timer is skipped.
@@ -119,12 +119,13 @@ namespace BelreTra.ProxyService
         }
 
         /// <summary>
-        /// The UDP client is not closed here; only the timers and WebSocket server are stopped.
+        /// Stops the timers, closes the UDP link to the server and stops the WebSocket server.
         /// </summary>
         protected override void OnStop()
         {
             tHeart.Enabled = false;
             tServer.Enabled = false;
+            client.Stop();
             websocket.Stop();
             LogHelper.WriteLogInfo("代理服务已停止");
         }
@@ -276,9 +277,12 @@ namespace BelreTra.ProxyService
                                     // and the exception path.
                                     FCBusiness.FC_UsbExit(handle); //释放发卡器连接
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
                                     FCBusiness.FC_UsbExit(handle); //释放发卡器连接
+                                    LogHelper.WriteLogError(ex);
+                                    ProxyBusiness.CreateSendCmd(null, 0, DEV_SN, 1, 2, (int)FCOMM_ERROR.ERR_FAIL, ref proxyByte);
+                                    client.Send(proxyByte, proxyByte.Length);
                                 }
                             }
                         }

@@ -10,7 +10,8 @@ namespace BelreTra.Socket
     public enum SocketOperation
     {
         Send = 2,
-        Receive = 3
+        Receive = 3,
+        Close = 4
     }
 
     public enum WSOpcode : byte

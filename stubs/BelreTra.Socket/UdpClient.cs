@@ -94,6 +94,22 @@ namespace BelreTra.Socket
             }
         }
 
+        // Closes the link and raises OnClose, as a close from the other side does.
+        public bool Stop()
+        {
+            NetSocket s;
+            lock (sync)
+            {
+                s = socket;
+            }
+            if (s == null)
+            {
+                return false;
+            }
+            Fail(s, SocketOperation.Close, 0);
+            return true;
+        }
+
         private bool IsCurrent(NetSocket s)
         {
             lock (sync)
