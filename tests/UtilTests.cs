@@ -80,6 +80,8 @@ namespace BelreTra.Tests
             Assert.Equal(93005, ConvertHelper.HMSTimeToInt("09:30:05"));
             Assert.Equal("2024-1-5", ConvertHelper.DateIntToStr(20240105));
             Assert.Equal(20240105, ConvertHelper.DateStrToInt("2024-01-05"));
+            // The transaction serial number starts with the 24-hour clock.
+            Assert.StartsWith(DateTime.Now.ToString("yyMMddHH"), CommonHelper.GetTranSeqNo().ToString());
         }
 
         [Theory]
@@ -212,8 +214,8 @@ namespace BelreTra.Tests
                 Assert.True(http.call(url, "AA5502FF"));
                 Assert.Equal("POST||AA5502FF|", http.getResContent());
                 Assert.Equal(200, http.getResponseCode());
-                Assert.True(http.callSB(url, "{\"n\":1}"));
-                Assert.Equal("POST||7B226E223A317D|application/json", http.getResContent());
+                Assert.True(http.callSB(url, "{\"n\":\"中\"}"));
+                Assert.Equal("POST||7B226E223A22E4B8AD227D|application/json", http.getResContent());
                 Assert.True(http.callYL(url, "中"));
                 Assert.Equal("POST||E4B8AD|", http.getResContent());
                 Assert.True(http.callYL(url, ""));
@@ -222,6 +224,12 @@ namespace BelreTra.Tests
                 Assert.True(http.callLTF(url + "pay", "a=1&b=2"));
                 Assert.Equal("GET|?a=1&b=2||", http.getResContent());
                 Assert.Equal("", http.getErrInfo());
+
+                // A method that does not fit the call sends nothing and fails; the case is not significant.
+                var fresh = new HttpClientHelper();
+                Assert.False(fresh.callLTF(url + "pay", "a=1"));
+                fresh.setMethod("post");
+                Assert.True(fresh.call(url, "01"));
             }
             var refused = new HttpClientHelper();
             Assert.False(refused.call("http://127.0.0.1:" + FreePort() + "/", "01"));

@@ -59,11 +59,11 @@ namespace BelreTra.Util
         /// <returns></returns>
         public static string CreateNo()
         {
-            Random rad = new Random();
+            Random rad = new Random(Guid.NewGuid().GetHashCode());
 
             // Next(1000, 10000) gives 1000 to 9999, so the code is always 14 timestamp digits plus
-            // 4 digits, 18 characters. A clock-seeded Random created in quick succession can
-            // repeat the same suffix.
+            // 4 digits, 18 characters. Each Random gets its own seed, so calls in quick succession
+            // do not repeat the same suffix.
             string strRnd = rad.Next(1000, 10000).ToString();
 
             string strCode = DateTime.Now.ToString("yyyyMMddHHmmss") + strRnd;
@@ -155,15 +155,15 @@ namespace BelreTra.Util
         #region 获取交易流水号
         /// <summary>
         /// The value is 14 clock digits plus 4 random digits (0001 to 9999), 18 digits in total,
-        /// which fits in a long (maximum 19 digits). Note that "hh" is the 12-hour clock.
+        /// which fits in a long (maximum 19 digits). The hour is on the 24-hour clock.
         /// </summary>
         public static long GetTranSeqNo()
         {
             System.Threading.Thread.Sleep(10); //进程休息10毫秒，以取得系统毫秒在开始使用 
             // ff,是两位毫秒的意思
-            //DateTime.Now.ToString("yyMMddhhmmssff") 得出日期编号；
-            // new Random().Next(1, 10000).ToString("0000") 得出一个四位随机数；
-            long strRet = long.Parse(DateTime.Now.ToString("yyMMddhhmmssff") + new Random().Next(1, 10000).ToString("0000"));
+            //DateTime.Now.ToString("yyMMddHHmmssff") 得出日期编号；
+            // new Random(Guid.NewGuid().GetHashCode()).Next(1, 10000).ToString("0000") 得出一个四位随机数；
+            long strRet = long.Parse(DateTime.Now.ToString("yyMMddHHmmssff") + new Random(Guid.NewGuid().GetHashCode()).Next(1, 10000).ToString("0000"));
             return strRet;
         }
         #endregion
@@ -217,9 +217,8 @@ namespace BelreTra.Util
         public static bool IsInt(string value)
         {
             if (string.IsNullOrEmpty(value)) return false;
-            // \d* lets an empty digit run match, so "+" or "-" alone passes. Int32 range is not
-            // checked.
-            return Regex.IsMatch(value, @"^[+-]?\d*$");
+            // An optional sign followed by one or more digits. Int32 range is not checked.
+            return Regex.IsMatch(value, @"^[+-]?\d+$");
         }
         /// <summary>  
         /// 判断一个值是否是金额  

@@ -23,9 +23,8 @@ namespace BelreTra.Util
             doc.XmlResolver = null;
             doc.Load(path);
             XmlNode node = doc.SelectSingleNode("//appSettings");
-            // The leading "//" searches the whole document for a matching add element, not just
-            // the appSettings children.
-            XmlElement ele = (XmlElement)node.SelectSingleNode("//add[@key='" + key + "']");
+            // Only the appSettings children are searched for a matching add element.
+            XmlElement ele = (XmlElement)node.SelectSingleNode("add[@key='" + key + "']");
             if (ele != null)
             {
                 ele.SetAttribute("value", value);
@@ -65,7 +64,7 @@ namespace BelreTra.Util
             // exception.
             try
             {
-                XmlElement ele = (XmlElement)node.SelectSingleNode("//add[@name='" + name + "']");
+                XmlElement ele = (XmlElement)node.SelectSingleNode("add[@name='" + name + "']");
                 if (ele != null)
                 {
                     ele.SetAttribute("connectionString", connectionString);

@@ -198,13 +198,14 @@ namespace BelreTra.Util
             // Seven BCD bytes: 20, two-digit year, month, day, hour, minute, second. Year minus
             // 2000 fits only years 2000 to 2099.
             byte[] bBCD = new byte[7];
+            DateTime now = DateTime.Now;
             bBCD[0] = ConvertHelper.ByteToBCD(20);
-            bBCD[1] = ConvertHelper.ByteToBCD((byte)(DateTime.Now.Year - 2000));
-            bBCD[2] = ConvertHelper.ByteToBCD((byte)DateTime.Now.Month);
-            bBCD[3] = ConvertHelper.ByteToBCD((byte)DateTime.Now.Day);
-            bBCD[4] = ConvertHelper.ByteToBCD((byte)DateTime.Now.Hour);
-            bBCD[5] = ConvertHelper.ByteToBCD((byte)DateTime.Now.Minute);
-            bBCD[6] = ConvertHelper.ByteToBCD((byte)DateTime.Now.Second);
+            bBCD[1] = ConvertHelper.ByteToBCD((byte)(now.Year - 2000));
+            bBCD[2] = ConvertHelper.ByteToBCD((byte)now.Month);
+            bBCD[3] = ConvertHelper.ByteToBCD((byte)now.Day);
+            bBCD[4] = ConvertHelper.ByteToBCD((byte)now.Hour);
+            bBCD[5] = ConvertHelper.ByteToBCD((byte)now.Minute);
+            bBCD[6] = ConvertHelper.ByteToBCD((byte)now.Second);
             return bBCD;
         }
 

@@ -63,8 +63,8 @@ namespace BelreTra.Util
             return responseCode;
         }
         /// <summary>
-        /// Sends hex text as raw bytes. Nothing is sent unless method is "POST", and then the final
-        /// status read throws and escapes, because response is still null.
+        /// Sends hex text as raw bytes. Nothing is sent unless method is "POST" (in any case), and
+        /// then false is returned.
         /// </summary>
         public Boolean call(String url, String postData)
         {
@@ -74,8 +74,7 @@ namespace BelreTra.Util
 
             try
             {
-                // The comparison is case-sensitive, so "post" skips the request.
-                if (method.Equals("POST"))
+                if (method.Equals("POST", StringComparison.OrdinalIgnoreCase))
                 {
                     request = (HttpWebRequest)WebRequest.Create(url);
                     request.Timeout = timeOut * 10000;
@@ -108,13 +107,18 @@ namespace BelreTra.Util
                 // Error text is appended, never cleared, so a reused instance reports all earlier
                 // failures too.
                 errInfo += e.Message;
+                // A non-success status makes GetResponse throw a WebException that carries the
+                // response.
+                response = response ?? (e as WebException)?.Response as HttpWebResponse;
                 if (response != null)
                 {
-                    // Usually null here: a non-success status makes GetResponse throw a
-                    // WebException whose response is never assigned, so responseCode keeps its
-                    // previous value.
                     responseCode = Convert.ToInt32(response.StatusCode);
                 }
+                return false;
+            }
+            if (response == null)
+            {
+                errInfo += "请求方式" + method + "不支持";
                 return false;
             }
             responseCode = Convert.ToInt32(response.StatusCode);
@@ -123,8 +127,7 @@ namespace BelreTra.Util
 
 
         /// <summary>
-        /// Posts JSON, but encodes the body with the default code page while reading the reply as
-        /// UTF-8.
+        /// Posts JSON in UTF-8 and reads the reply as UTF-8.
         /// </summary>
         public Boolean callSB(String url, String postData)
         {
@@ -134,13 +137,13 @@ namespace BelreTra.Util
 
             try
             {
-                if (method.Equals("POST"))
+                if (method.Equals("POST", StringComparison.OrdinalIgnoreCase))
                 {
                     request = (HttpWebRequest)WebRequest.Create(url);
                     request.Timeout = timeOut * 5000;
                     if (postData != null)
                     {
-                        byte[] data = Encoding.Default.GetBytes(postData);
+                        byte[] data = Encoding.UTF8.GetBytes(postData);
                         request.Method = "POST";
                         request.ContentType = "application/json";
                         request.ContentLength = data.Length;
@@ -160,10 +163,16 @@ namespace BelreTra.Util
             catch (Exception e)
             {
                 errInfo += e.Message;
+                response = response ?? (e as WebException)?.Response as HttpWebResponse;
                 if (response != null)
                 {
                     responseCode = Convert.ToInt32(response.StatusCode);
                 }
+                return false;
+            }
+            if (response == null)
+            {
+                errInfo += "请求方式" + method + "不支持";
                 return false;
             }
             responseCode = Convert.ToInt32(response.StatusCode);
@@ -171,7 +180,8 @@ namespace BelreTra.Util
         }
         /// <summary>
         /// Builds a query URL as url + "?" + postData; postData must already be URL-encoded. It
-        /// only runs when method is "GET", which must be set because the default is "POST".
+        /// only runs when method is "GET", which must be set because the default is "POST";
+        /// otherwise false is returned.
         /// </summary>
         public Boolean callLTF(String url, String postData)
         {
@@ -180,7 +190,7 @@ namespace BelreTra.Util
             HttpWebRequest request = null;
             try
             {
-                if (method.Equals("GET"))
+                if (method.Equals("GET", StringComparison.OrdinalIgnoreCase))
                 {
                     // A null postData still leaves a trailing "?" on the URL.
                     request = (HttpWebRequest)WebRequest.Create(url + "?" + postData);
@@ -197,10 +207,16 @@ namespace BelreTra.Util
             catch (Exception e)
             {
                 errInfo += e.Message;
+                response = response ?? (e as WebException)?.Response as HttpWebResponse;
                 if (response != null)
                 {
                     responseCode = Convert.ToInt32(response.StatusCode);
                 }
+                return false;
+            }
+            if (response == null)
+            {
+                errInfo += "请求方式" + method + "不支持";
                 return false;
             }
             responseCode = Convert.ToInt32(response.StatusCode);
@@ -242,6 +258,7 @@ namespace BelreTra.Util
             catch (Exception e)
             {
                 errInfo += e.Message;
+                response = response ?? (e as WebException)?.Response as HttpWebResponse;
                 if (response != null)
                 {
                     responseCode = Convert.ToInt32(response.StatusCode);
@@ -289,6 +306,7 @@ namespace BelreTra.Util
             catch (Exception e)
             {
                 errInfo += e.Message;
+                response = response ?? (e as WebException)?.Response as HttpWebResponse;
                 if (response != null)
                 {
                     responseCode = Convert.ToInt32(response.StatusCode);
@@ -350,6 +368,7 @@ namespace BelreTra.Util
             catch (Exception e)
             {
                 errInfo += e.Message;
+                response = response ?? (e as WebException)?.Response as HttpWebResponse;
                 if (response != null)
                 {
                     responseCode = Convert.ToInt32(response.StatusCode);

@@ -10,8 +10,8 @@ using System.Threading.Tasks;
 namespace BelreTra.Util
 {
     /// <summary>
-    /// Synchronous wrappers over HttpClient. Each call builds a new client and handler and never
-    /// disposes them.
+    /// Synchronous wrappers over HttpClient. Each call builds a new client and handler and disposes
+    /// them when the reply is read.
     /// </summary>
     public class HttpMethods
     {
@@ -56,28 +56,34 @@ namespace BelreTra.Util
 
         public static string Post(string url, string jsonData)
         {
-            HttpClient httpClient = CreateHttpClient(url);
-            var body = new StringContent(jsonData);
-            body.Headers.ContentType = MediaTypeHeaderValue.Parse("application/json");
-            // Blocking on .Result can deadlock under a synchronization context. Any status is
-            // accepted and its body returned, and failures surface as AggregateException.
-            Task<string> response = httpClient.PostAsync(url, body).Result.Content.ReadAsStringAsync();
-            return response.Result;
+            using (HttpClient httpClient = CreateHttpClient(url))
+            {
+                var body = new StringContent(jsonData);
+                body.Headers.ContentType = MediaTypeHeaderValue.Parse("application/json");
+                // Blocking on .Result can deadlock under a synchronization context. Any status is
+                // accepted and its body returned, and failures surface as AggregateException.
+                Task<string> response = httpClient.PostAsync(url, body).Result.Content.ReadAsStringAsync();
+                return response.Result;
+            }
         }
         public static string Post(string url, byte[] req)
         {
-            HttpClient httpClient = CreateHttpClient(url);
-            var body = new ByteArrayContent(req);
-            // The byte body is sent with no Content-Type header.
-            Task<string> response = httpClient.PostAsync(url, body).Result.Content.ReadAsStringAsync();
-            return response.Result;
+            using (HttpClient httpClient = CreateHttpClient(url))
+            {
+                var body = new ByteArrayContent(req);
+                // The byte body is sent with no Content-Type header.
+                Task<string> response = httpClient.PostAsync(url, body).Result.Content.ReadAsStringAsync();
+                return response.Result;
+            }
         }
 
         public static string Get(string url)
         {
-            HttpClient httpClient = CreateHttpClient(url);
-            Task<string> response = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync();
-            return response.Result;
+            using (HttpClient httpClient = CreateHttpClient(url))
+            {
+                Task<string> response = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync();
+                return response.Result;
+            }
         }
     }
 }
