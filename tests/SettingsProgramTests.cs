@@ -133,6 +133,18 @@ namespace BelreTra.Tests
 
                     Assert.Equal(new[] { "停止服务成功!!!" }, TestEnv.MessageBoxes(() => TestEnv.Click(form, "btnStopService_Click")));
                     Assert.False(File.Exists(lockFile));
+
+                    // Bad saved settings: the service quits during startup, and the restart is reported as failed.
+                    string saved = File.ReadAllText(TestEnv.ConfigPath);
+                    File.WriteAllText(TestEnv.ConfigPath, "<configuration><appSettings>");
+                    try
+                    {
+                        Assert.Equal(new[] { "重新启动服务失败!!!" }, TestEnv.MessageBoxes(() => TestEnv.Click(form, "btnResetService_Click")));
+                    }
+                    finally
+                    {
+                        File.WriteAllText(TestEnv.ConfigPath, saved);
+                    }
                 }
             }
             finally

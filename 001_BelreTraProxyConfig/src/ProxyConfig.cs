@@ -17,7 +17,7 @@ namespace BelreTra.ProxyConfig
         String CONFIG_PATH = AppDomain.CurrentDomain.BaseDirectory + "Proxy.config";
         /// <summary>
         /// Bound by service name; every status check and Stop/Start call goes through this one
-        /// controller, and Status is a cached value.
+        /// controller, and Status is a cached value that the buttons refresh first.
         /// </summary>
         ServiceController service = new ServiceController("ProxyService");
 
@@ -31,13 +31,12 @@ namespace BelreTra.ProxyConfig
             
 
             //端口号判断
-            if (!Regex.IsMatch(txtSerPort.Text.Trim(), @"^\d+$"))
+            if (!Regex.IsMatch(txtSerPort.Text.Trim(), @"^\d{1,5}$"))
             {
                 MessageBox.Show("请输入正确的端口号");
                 return;
             }
-            // A digit string longer than ten characters makes int.Parse throw OverflowException
-            // here; zero passes this check.
+            // At most five digits, so int.Parse cannot overflow; zero passes this check.
             if (int.Parse(txtSerPort.Text.Trim()) > 65535)
             {
                 MessageBox.Show("请输入正确的端口号");
@@ -90,15 +89,23 @@ namespace BelreTra.ProxyConfig
         }
 
         /// <summary>
-        /// Reading Status throws if the service is not installed, which fails the form load.
+        /// Reading Status throws if the service is not installed; the title then shows it stopped
+        /// and the settings still load.
         /// </summary>
         private void ProxyConfig_Load(object sender, EventArgs e)
         {
-            if (service.Status == ServiceControllerStatus.Running)
+            try
             {
-                Text = "USB设备代理服务配置  服务状态:"+"运行中";
+                if (service.Status == ServiceControllerStatus.Running)
+                {
+                    Text = "USB设备代理服务配置  服务状态:"+"运行中";
+                }
+                else
+                {
+                    Text = "USB设备代理服务配置  服务状态:" + "已停止";
+                }
             }
-            else
+            catch (InvalidOperationException)
             {
                 Text = "USB设备代理服务配置  服务状态:" + "已停止";
             }
@@ -136,20 +143,21 @@ namespace BelreTra.ProxyConfig
         }
 
         /// <summary>
-        /// Stops only when running, then starts and waits; WaitForStatus has no timeout, so a
-        /// service that never reaches the state blocks the UI thread.
+        /// Stops only when running, then starts and waits up to 30 seconds for it to run; a
+        /// service that drops back to stopped during startup is reported as a failed restart.
         /// </summary>
         private void btnResetService_Click(object sender, EventArgs e)
         {
             try
             {
+                service.Refresh();
                 if (service.Status == ServiceControllerStatus.Running)
                 {
                     service.Stop();
                     service.WaitForStatus(ServiceControllerStatus.Stopped);
                 }
                 service.Start();//启动服务
-                service.WaitForStatus(ServiceControllerStatus.Running);
+                service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
                 MessageBox.Show("重新启动服务成功!!!");
             }
             catch (Exception)
@@ -181,6 +189,7 @@ namespace BelreTra.ProxyConfig
         {
             try
             {
+                service.Refresh();
                 if (service.Status == ServiceControllerStatus.Running)
                 {
                     service.Stop();
@@ -196,8 +205,10 @@ namespace BelreTra.ProxyConfig
 
         private void btnSetNetDev_Click(object sender, EventArgs e)
         {
-            Search seach = new Search();
-            seach.ShowDialog();
+            using (Search seach = new Search())
+            {
+                seach.ShowDialog();
+            }
         }
     }
 }

@@ -34,9 +34,11 @@ namespace BelreTra.ProxyConfig
             ListViewItem item = info.Item;
             // The first column holds the device ID, used as the key back into the search results.
             ProxyService.NetDevice device = listFind(item.SubItems[0].Text);
-            IPInfo ipinfo = new IPInfo();
-            ipinfo.device = device;
-            ipinfo.ShowDialog();
+            using (IPInfo ipinfo = new IPInfo())
+            {
+                ipinfo.device = device;
+                ipinfo.ShowDialog();
+            }
         }
 
         private void listDevice_ColumnWidthChanging(object sender, ColumnWidthChangingEventArgs e)
@@ -187,9 +189,11 @@ namespace BelreTra.ProxyConfig
                 return;
             }
             
-            IPInfo ipinfo = new IPInfo();
-            ipinfo.device = device;
-            ipinfo.ShowDialog();
+            using (IPInfo ipinfo = new IPInfo())
+            {
+                ipinfo.device = device;
+                ipinfo.ShowDialog();
+            }
         }
     }
 }

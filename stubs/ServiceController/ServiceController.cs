@@ -63,10 +63,25 @@ namespace System.ServiceProcess
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus)
         {
+            WaitForStatus(desiredStatus, TimeSpan.MaxValue);
+        }
+
+        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
+        {
+            Stopwatch waited = Stopwatch.StartNew();
             while ((status = LiveStatus()) != desiredStatus)
             {
+                if (waited.Elapsed >= timeout)
+                {
+                    throw new TimeoutException("Time out has expired and the operation has not been completed.");
+                }
                 Thread.Sleep(250);
             }
+        }
+
+        public void Refresh()
+        {
+            status = null;
         }
 
         private ServiceControllerStatus LiveStatus()
