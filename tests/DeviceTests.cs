@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 using BelreTra.ProxyService;
 using BelreTra.UsbProtocol.Protocol;
@@ -45,6 +46,17 @@ namespace BelreTra.Tests
             Assert.Equal("命令执行出错", ICCardMage.GetErrCodeMsg(CardOpterHelp.CardRing()));
 
             Assert.Equal((int)FCOMM_ERROR.ERR_DATA, WithReader("card 1 2 badreply", handle => FCBusiness.FC_Ring(handle, 50)));
+        }
+
+        [Fact]
+        public void ConnectHandsBackTheHandleItOpens()
+        {
+            TestEnv.Reader("nocard");
+            object[] args = { DefineTermType.CREAD_DEV_TYPE, 0 };
+            Assert.True((bool)typeof(FCBusiness).Assembly.GetType("BelreTra.UsbProtocol.Protocol.UsbDev.UsbProtocol")
+                .GetMethod("USBConnect", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args));
+            Assert.Equal(0, FCBusiness.FC_Ring((int)args[1], 50));
+            FCBusiness.FC_UsbExit((int)args[1]);
         }
 
         [Fact]

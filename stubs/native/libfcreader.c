@@ -43,6 +43,8 @@ void* SetupDiGetClassDevs(const void* classGuid, uint32_t enumerator, void* hwnd
   return &dummy;
 }
 
+int SetupDiDestroyDeviceInfoList(void* set) { return 1; }
+
 int SetupDiEnumDeviceInterfaces(void* set, void* devInfo, const void* guid, uint32_t memberIndex, void* interfaceData)
 {
   return read_state().plugged && memberIndex == 0;

@@ -27,6 +27,9 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
             ref DEVICE_INTERFACE_DATA deviceInterfaceData, IntPtr deviceInterfaceDetailData, int deviceInterfaceDetailDataSize,
             ref int requiredSize, DEVINFO_DATA deviceInfoData);
 
+        [DllImport("setupapi.dll", SetLastError = true)]
+        private static extern Boolean SetupDiDestroyDeviceInfoList(IntPtr deviceInfoSet);
+
         [DllImport("kernel32.dll", SetLastError = true)]
         private static extern Int32 CloseHandle(Int32 hObject);
 
@@ -115,6 +118,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
                 if (!SetupDiEnumDeviceInterfaces(oDeviceInfoSet, IntPtr.Zero, ref HidGuid, iDeviceIndex, ref oInterface))
                 {
                     //没有更多的USB
+                    SetupDiDestroyDeviceInfoList(oDeviceInfoSet);
                     return -1;
                 }
 
@@ -124,9 +128,9 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
                 // so its failure is expected.
                 SetupDiGetDeviceInterfaceDetail(oDeviceInfoSet, ref oInterface, IntPtr.Zero, 0, ref iBufferSize, tDevinfoData);
                 IntPtr rgDetailData = Marshal.AllocHGlobal(iBufferSize);
-                // With Pack = 2 this size is 6 (4-byte cbSize plus one 2-byte path character), the
-                // value the API checks, not the full buffer length.
-                tDeviceInterfaceDetailData.cbSize = Marshal.SizeOf(typeof(DEVICE_INTERFACE_DETAIL_DATA));
+                // The API checks this size, not the full buffer length: 6 in a 32-bit process (with
+                // Pack = 2, 4-byte cbSize plus one 2-byte path character), 8 in a 64-bit one.
+                tDeviceInterfaceDetailData.cbSize = (IntPtr.Size == 8) ? 8 : Marshal.SizeOf(typeof(DEVICE_INTERFACE_DETAIL_DATA));
                 Marshal.StructureToPtr(tDeviceInterfaceDetailData, rgDetailData, false);
 
                 SetupDiGetDeviceInterfaceDetail(oDeviceInfoSet, ref oInterface, rgDetailData, iBufferSize, ref iBufferSize, tDevinfoData);
@@ -134,6 +138,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
                 // The device path string starts right after the 4-byte cbSize field.
                 IntPtr pDevicePathName = IntPtr.Add(rgDetailData, 4);
                 String sDevicePath = Marshal.PtrToStringAuto(pDevicePathName);
+                Marshal.FreeHGlobal(rgDetailData);
 
                 // Matches a "tens.units" pair built from lDeviceType, e.g. 12 gives "1.2"; only
                 // values 0 to 99 yield two digits.
@@ -171,6 +176,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
                 iDeviceIndex++;
             }
 
+            SetupDiDestroyDeviceInfoList(oDeviceInfoSet);
             return iDevice;
         }
 
@@ -218,10 +224,12 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
             // success.
             if (iRet <= 0)
             {
+                Marshal.FreeHGlobal(TScsiIoControl.sptd.DataBuffer);
                 return false;
             }
 
             Marshal.Copy(TScsiIoControl.sptd.DataBuffer, TBuffer, 0, TBuffer.Length);
+            Marshal.FreeHGlobal(TScsiIoControl.sptd.DataBuffer);
             if (TBuffer[0] == 0x55 && TBuffer[1] == (Byte)lDeviceType)
             {
                 return true;
@@ -266,6 +274,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
             Int32 i_IoLengh = Marshal.SizeOf(TScsiIoControl);
             Int32 re = DeviceIoControl((IntPtr)lHidDevice, IOCTL_SCSI_PASS_THROUGH_DIRECT,
                 ref TScsiIoControl, i_IoLengh, ref TScsiIoControl, i_IoLengh, ref datalen, IntPtr.Zero);
+            Marshal.FreeHGlobal(TScsiIoControl.sptd.DataBuffer);
             if (re == 0)
             {
                 return false;
@@ -312,6 +321,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
                 respbuf = new byte[0x400];
                 Marshal.Copy(TScsiIoControl.sptd.DataBuffer, respbuf, 0, 0x400);
             }
+            Marshal.FreeHGlobal(TScsiIoControl.sptd.DataBuffer);
 
             return (bo == 0) ? false : true;
         }
@@ -335,13 +345,14 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
         /// 建立与猫卡USB连接,主要调用了UDisk_FindDevice函数.
         /// </summary>
         /// <param name="DeviceType"></param>
+        /// <param name="li_HidDevice">打开的设备句柄,供收发数据使用,用完由USB_Close关闭</param>
         /// <returns></returns>
-        internal static bool USBConnect(int DeviceType)
+        internal static bool USBConnect(int DeviceType, out Int32 li_HidDevice)
         {
             // This interface class is both enumerated and matched in UDisk_FindDevice.
             Guid HidGuid = DiskGuid;
 
-            Int32 li_HidDevice = UDisk_FindDevice(DeviceType, HidGuid);
+            li_HidDevice = UDisk_FindDevice(DeviceType, HidGuid);
 
             // Only a positive handle counts as connected; -1 (no device) and 0 both give false.
             if (li_HidDevice > 0)

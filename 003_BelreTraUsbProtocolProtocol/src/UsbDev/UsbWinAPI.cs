@@ -8,11 +8,12 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
         public int cbSize;
         public Guid interfaceClassGuid;
         public int flags;
-        public int reserved;
+        public IntPtr reserved;
     }
     
     /// <summary>
-    /// Pack = 2 keeps Marshal.SizeOf at 6, the value UDisk_FindDevice writes into cbSize.
+    /// Pack = 2 keeps Marshal.SizeOf at 6, the value UDisk_FindDevice writes into cbSize in a
+    /// 32-bit process (8 in a 64-bit one).
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 2 /* for .Net 1.1 */ )]
     public struct DEVICE_INTERFACE_DETAIL_DATA
