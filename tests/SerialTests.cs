@@ -80,6 +80,29 @@ namespace BelreTra.Tests
                 rx.Dispose();
             }
         }
+
+        [Fact]
+        public void ReceiveTimeoutOpenAppliesSettingAndSendReopensWithTheSameInterval()
+        {
+            var ch = new SerialChannel();
+            try
+            {
+                ch.Setting.Port = 8;
+                ch.Setting.BaudRate = 19200;
+                Assert.True(ch.OpenWithReceiveTimeout(100));
+                SerialPort port = TestEnv.Field<SerialPort>(ch, "m_serial");
+                Assert.Equal(new object[] { "COM8", 19200 }, new object[] { port.PortName, port.BaudRate });
+
+                // The port closed (as auto-close does), Send reopens it with the pause it had.
+                Assert.True(ch.Close());
+                Assert.True(ch.Send(Data));
+                Assert.Equal(100, TestEnv.Field<int>(ch, "m_rcvinterval"));
+            }
+            finally
+            {
+                ch.Dispose();
+            }
+        }
     }
 
     public class SerialParameterTests

@@ -139,6 +139,10 @@ namespace PrintHelper.MediaLib
         /// 自动关闭计算器
         /// </summary>
         private int m_AutoCloseCnt = 0;
+        /// <summary>
+        /// 串口操作锁
+        /// </summary>
+        private object m_lock = new object();
 
 
         #region 构造函数
@@ -360,9 +364,16 @@ namespace PrintHelper.MediaLib
                 {
                 return true;
                 }
+            m_serial.PortName = "COM" + m_para.Port.ToString();
+            m_serial.BaudRate = m_para.BaudRate;
+            m_serial.DataBits = m_para.DataBits;
+            m_serial.Parity = m_para.Parity;
+            m_serial.StopBits = m_para.StopBits;
+            m_serial.DtrEnable = m_para.DTR;
+            m_serial.RtsEnable = m_para.RTS;
+            m_AutoCloseDelay = m_para.AutoCloseTime;
             // In this overload the value is used directly as the inter-read pause in ms and is
-            // clamped to 5..2000. Port name, baud and the other settings are not copied from
-            // Setting here.
+            // clamped to 5..2000.
             m_rcvinterval = timeoutmilisec;//最大等待时间
             CommonCompute.SetInt32Range(ref m_rcvinterval, ReceiveTimeoutMin, ReceiveTimeoutMax);
             m_serial.ReadBufferSize = Const_ReceiveBufferLength;
@@ -430,44 +441,47 @@ namespace PrintHelper.MediaLib
         /// <param name="data"></param>
         public bool Send(byte[] data)
             {
-            if (!m_serial.IsOpen)
-                Open(m_rcvinterval);
-            if (!m_serial.IsOpen)
-                return false;
+            lock (m_lock)
+                {
+                if (!m_serial.IsOpen)
+                    OpenWithReceiveTimeout(m_rcvinterval);
+                if (!m_serial.IsOpen)
+                    return false;
 
-            if (data == null || data.Length < 1)
-                {
-                return false;
-                }
-            int len = data.Length;
-            bool sendsuccess = true;
+                if (data == null || data.Length < 1)
+                    {
+                    return false;
+                    }
+                int len = data.Length;
+                bool sendsuccess = true;
 
-            // Waits for earlier output to drain first, so separate Send calls do not mix on the
-            // line.
-            while (m_serial.BytesToWrite > 0)
-                {
-                System.Threading.Thread.Sleep(Const_DelayForSend);
-                }
-            //发送数据
-            try
-                {
-                m_serial.Write(data, 0, len);
-                // Returns only after the driver buffer is empty, which makes Send blocking.
+                // Waits for earlier output to drain first, so separate Send calls do not mix on
+                // the line.
                 while (m_serial.BytesToWrite > 0)
                     {
                     System.Threading.Thread.Sleep(Const_DelayForSend);
                     }
+                //发送数据
+                try
+                    {
+                    m_serial.Write(data, 0, len);
+                    // Returns only after the driver buffer is empty, which makes Send blocking.
+                    while (m_serial.BytesToWrite > 0)
+                        {
+                        System.Threading.Thread.Sleep(Const_DelayForSend);
+                        }
+                    }
+                catch (Exception e)
+                    {
+                    DebugHelper.Print("Send error:" + e.Message, true);
+                    sendsuccess = false;
+                    }
+                //记录发送数据
+                m_lastSendData = new byte[len];
+                Array.Copy(data, 0, m_lastSendData, 0, len);
+                m_AutoCloseCnt = 0;
+                return sendsuccess;
                 }
-            catch (Exception e)
-                {
-                DebugHelper.Print("Send error:" + e.Message, true);
-                sendsuccess = false;
-                }
-            //记录发送数据
-            m_lastSendData = new byte[len];
-            Array.Copy(data, 0, m_lastSendData, 0, len);
-            m_AutoCloseCnt = 0;
-            return sendsuccess;
             }
 
         /// <summary>
@@ -526,24 +540,27 @@ namespace PrintHelper.MediaLib
             // m_rcvinterval ms, then raises one event for the whole burst.
             byte[] tempbuff = new byte[Const_ReceiveBufferLength];
 
-            if (!m_serial.IsOpen)
+            lock (m_lock)
                 {
-                return;
+                if (!m_serial.IsOpen)
+                    {
+                    return;
+                    }
+                if (m_serial.BytesToRead < 1)
+                    return;
+                // Each burst starts an empty buffer, so data from an earlier event is not carried
+                // over.
+                m_bufflen = 0;
+                // If 4096 or more bytes are already pending, nothing is read and they stay in the
+                // driver buffer.
+                if (m_serial.BytesToRead >= Const_ReceiveBufferLength)
+                    {
+                    return;
+                    }
+                // While this is set, the auto-close thread will not close the port in the middle
+                // of a burst.
+                m_InReceive = true;
                 }
-            if (m_serial.BytesToRead < 1)
-                return;
-            // Each burst starts an empty buffer, so data from an earlier event is not carried
-            // over.
-            m_bufflen = 0;
-            // If 4096 or more bytes are already pending, nothing is read and they stay in the
-            // driver buffer.
-            if (m_serial.BytesToRead >= Const_ReceiveBufferLength)
-                {
-                return;
-                }
-            // While this is set, the auto-close thread will not close the port in the middle of a
-            // burst.
-            m_InReceive = true;
             while (m_serial.IsOpen && m_serial.BytesToRead > 0)
                 {
                 if (!m_serial.IsOpen)
@@ -652,21 +669,24 @@ namespace PrintHelper.MediaLib
                 m_AutoCloseCnt++;
                 if (!m_inrunning)
                     return;
-                // A delay of 0 turns auto-close off; a closed port or a burst in progress also
-                // restarts the count.
-                if (m_AutoCloseDelay < 1 || !m_serial.IsOpen || m_InReceive)
+                lock (m_lock)
                     {
+                    // A delay of 0 turns auto-close off; a closed port or a burst in progress also
+                    // restarts the count.
+                    if (m_AutoCloseDelay < 1 || !m_serial.IsOpen || m_InReceive)
+                        {
+                        m_AutoCloseCnt = 0;
+                        continue;
+                        }
+                    // With AutoCloseTime 5, the port closes after about 5 seconds without traffic.
+                    if (m_AutoCloseCnt < m_AutoCloseDelay)
+                        {
+                        continue;
+                        }
+                    DebugHelper.Print("Auto close serial", true);
+                    Close();
                     m_AutoCloseCnt = 0;
-                    continue;
                     }
-                // With AutoCloseTime 5, the port closes after about 5 seconds without traffic.
-                if (m_AutoCloseCnt < m_AutoCloseDelay)
-                    {
-                    continue;
-                    }
-                DebugHelper.Print("Auto close serial", true);
-                Close();
-                m_AutoCloseCnt = 0;
                 }
             }
 
