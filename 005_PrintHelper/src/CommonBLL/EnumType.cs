@@ -80,7 +80,7 @@ namespace PrintHelper.CommonBLL
         UserIntervention = 1048576,
         OutOfMemory = 2097152,
         DoorIsOpen = 4194304,
-        Waiting = 536870912,
+        Waiting = 8192,
         }
 
     /// <summary>

@@ -80,6 +80,6 @@ namespace PrintHelper.MediaLib
         UserIntervention = 1048576,
         OutOfMemory = 2097152,
         DoorIsOpen = 4194304,
-        Waiting = 536870912,
+        Waiting = 8192,
         }
     }

@@ -551,10 +551,11 @@ namespace PrintHelper.MediaLib
                 // Each burst starts an empty buffer, so data from an earlier event is not carried
                 // over.
                 m_bufflen = 0;
-                // If 4096 or more bytes are already pending, nothing is read and they stay in the
-                // driver buffer.
+                // If 4096 or more bytes are already pending, nothing is read and they are dropped
+                // from the driver buffer, so later events can receive again.
                 if (m_serial.BytesToRead >= Const_ReceiveBufferLength)
                     {
+                    m_serial.DiscardInBuffer();
                     return;
                     }
                 // While this is set, the auto-close thread will not close the port in the middle
