@@ -128,11 +128,11 @@ namespace BelreTra.ProxyService
                             //打印充值小票
                             if (ProxyService.PRINT_ISAPP)
                             {
-                                RechTicketEntity ntity = JsonToObject<RechTicketEntity>(cmd.cmdData);
+                                RechTicketEntity ticket = JsonToObject<RechTicketEntity>(cmd.cmdData);
                                 string ret = "";
                                 PrintHelper helper = new PrintHelper();
 
-                                if (helper.PrintRechTicket(ntity, ref ret))
+                                if (helper.PrintRechTicket(ticket, ref ret))
                                 {
                                     entity.retCode = 0;
                                     entity.retMsg = "小票打印完成";
@@ -161,11 +161,11 @@ namespace BelreTra.ProxyService
                             //打印提款小票
                             if (ProxyService.PRINT_ISAPP)
                             {
-                                WithTicketEntity ntity = JsonToObject<WithTicketEntity>(cmd.cmdData);
+                                WithTicketEntity ticket = JsonToObject<WithTicketEntity>(cmd.cmdData);
                                 string ret = "";
                                 PrintHelper helper = new PrintHelper();
 
-                                if (helper.PrintWithTicket(ntity, ref ret))
+                                if (helper.PrintWithTicket(ticket, ref ret))
                                 {
                                     entity.retCode = 0;
                                     entity.retMsg = "小票打印完成";
@@ -194,11 +194,11 @@ namespace BelreTra.ProxyService
                             //打印消费小票
                             if (ProxyService.PRINT_ISAPP)
                             {
-                                ConsTicketEntity ntity = JsonToObject<ConsTicketEntity>(cmd.cmdData);
+                                ConsTicketEntity ticket = JsonToObject<ConsTicketEntity>(cmd.cmdData);
                                 string ret = "";
                                 PrintHelper helper = new PrintHelper();
 
-                                if (helper.PrintConsTicket(ntity, ref ret))
+                                if (helper.PrintConsTicket(ticket, ref ret))
                                 {
                                     entity.retCode = 0;
                                     entity.retMsg = "小票打印完成";

@@ -21,9 +21,8 @@ namespace BelreTra.ProxyService
             // Every call opens its own USB session and closes it before returning, so no reader
             // handle is held between requests.
             int intHandle = FCBusiness.FC_UsbInit();
-            // 65535 is the result returned when the reader cannot be opened, which callers can
-            // tell apart from a device status code.
-            int iResult = 65535;
+            // ERR_FAIL (65535) is the result when the reader cannot be opened.
+            int iResult = (int)FCOMM_ERROR.ERR_FAIL;
             if (intHandle <= 0)
             {
                 return iResult;
@@ -43,7 +42,7 @@ namespace BelreTra.ProxyService
         {
             uint uiSerialNo = 0;
             int intHandle = FCBusiness.FC_UsbInit();
-            int iResult = 65535;
+            int iResult = (int)FCOMM_ERROR.ERR_FAIL;
 
             if (intHandle <= 0)
             {
@@ -70,7 +69,7 @@ namespace BelreTra.ProxyService
         public static int CardBankNo(ref string strBankNo)
         {
             int intHandle = FCBusiness.FC_UsbInit();
-            int iResult = 65535;
+            int iResult = (int)FCOMM_ERROR.ERR_FAIL;
 
             if (intHandle <= 0)
             {
@@ -79,7 +78,7 @@ namespace BelreTra.ProxyService
             byte[] inData = null;
             byte[] outData = null;
             //设置指令内容值
-            FCProtocol.SetPackedData((ushort)4111, (ushort)0, null, ref inData);
+            FCProtocol.SetPackedData(4111, 0, null, ref inData);
             // strBankNo is assigned only when the exchange returns 0; on failure the caller's
             // string is left untouched.
             iResult = FCProtocol.SendPackUsbAck(intHandle, inData, ref outData);

@@ -1,5 +1,6 @@
 using BelreTra.Loger;
 using BelreTra.Socket;
+using BelreTra.UsbProtocol.Protocol;
 using BelreTra.UsbProtocol.Protocol.Proxy;
 using BelreTra.UsbProtocol.Protocol.UsbDev.TelveZo;
 using BelreTra.Util;
@@ -234,7 +235,7 @@ namespace BelreTra.ProxyService
                             {
                                 // No issuer found is reported to the server with status 2 and an
                                 // empty payload instead of being silently dropped.
-                                ProxyBusiness.CreateSendCmd(null, 0, DEV_SN, 1, 2, 2, ref proxyByte);
+                                ProxyBusiness.CreateSendCmd(null, 0, DEV_SN, 1, 2, (int)COMM_ERROR.ERR_NOT_DEVICE, ref proxyByte);
                                 client.Send(proxyByte, proxyByte.Length);
                                 LogHelper.WriteLogInfo("发卡器末找到,请检查发卡器是否已经连接");
                             }
@@ -258,12 +259,12 @@ namespace BelreTra.ProxyService
                                         case 0x9000:
                                         case 0:
                                             //2.3收到数据返回服务器
-                                            FC_RespHeader resPonse_FcHeader = (FC_RespHeader)ConvertObject.BytesToStruct(sendByte, typeof(FC_RespHeader));
+                                            FC_RespHeader responseHeader = (FC_RespHeader)ConvertObject.BytesToStruct(sendByte, typeof(FC_RespHeader));
                                             // Reply length is response header plus the Length
                                             // field it carries plus the end block, e.g. a header
-                                            // of 8, Length 20 and end of 2 gives 30 bytes taken
+                                            // of 6, Length 20 and end of 3 gives 29 bytes taken
                                             // from sendByte.
-                                            ProxyBusiness.CreateSendCmd(sendByte, Marshal.SizeOf(typeof(FC_RespHeader)) + resPonse_FcHeader.Length + Marshal.SizeOf(typeof(FC_End)), DEV_SN, 1, 2, 0, ref proxyByte);
+                                            ProxyBusiness.CreateSendCmd(sendByte, Marshal.SizeOf(typeof(FC_RespHeader)) + responseHeader.Length + Marshal.SizeOf(typeof(FC_End)), DEV_SN, 1, 2, 0, ref proxyByte);
                                             client.Send(proxyByte, proxyByte.Length);
                                             break;
                                         default:
@@ -286,7 +287,7 @@ namespace BelreTra.ProxyService
                                 }
                             }
                         }
-                        else if (proxyHeader.uDevType == 200)//实时POS监控数据
+                        else if (proxyHeader.uDevType == DefineTermType.MSG_POS_REAL)//实时POS监控数据
                         {
                             try
                             {
@@ -305,7 +306,7 @@ namespace BelreTra.ProxyService
                                 LogHelper.WriteLogInfo("POS监控数据错误: " + ConvertHelper.BytesToHexString(bytes));
                             }
                         }
-                        else if (proxyHeader.uDevType == 210)//实时门禁监控数据
+                        else if (proxyHeader.uDevType == DefineTermType.MSG_MJ_REAL)//实时门禁监控数据
                         {
                             try
                             {

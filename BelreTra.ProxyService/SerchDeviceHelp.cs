@@ -382,22 +382,22 @@ namespace BelreTra.ProxyService
                         continue;
 
                     LogHelper.WriteLogInfo("搜索数据: " + point.Address + " " + ConvertHelper.BytesToHexString(buff));
-                    var respPai = (RespSerchDevicePack)ConvertObject.BytesToStruct(buff, typeof(RespSerchDevicePack));
+                    var respPack = (RespSerchDevicePack)ConvertObject.BytesToStruct(buff, typeof(RespSerchDevicePack));
                     NetDevice dev = new NetDevice();
-                    dev.F_DevId = ConvertHelper.BytesToHexString(respPai.head.rgTermSN);
-                    dev.F_TermType = respPai.head.uTermType;
-                    dev.F_DoorType = respPai.uDoorType;
-                    dev.F_TermId = (int)respPai.sCommParam.dwTermID;
-                    dev.F_OnlineWay = respPai.sCommParam.uOnlineWay;
-                    dev.F_EnableDhcp = respPai.sCommParam.uEnableDhcp;
-                    dev.F_IP = respPai.sCommParam.rgIPAddress[0] + "." + respPai.sCommParam.rgIPAddress[1] + "." + respPai.sCommParam.rgIPAddress[2] + "." + respPai.sCommParam.rgIPAddress[3]; ;
-                    dev.F_Subnet = respPai.sCommParam.rgSubnetAddress[0] + "." + respPai.sCommParam.rgSubnetAddress[1] + "." + respPai.sCommParam.rgSubnetAddress[2] + "." + respPai.sCommParam.rgSubnetAddress[3];
-                    dev.F_Gateway = respPai.sCommParam.rgDefaultGateway[0] + "." + respPai.sCommParam.rgDefaultGateway[1] + "." + respPai.sCommParam.rgDefaultGateway[2] + "." + respPai.sCommParam.rgDefaultGateway[3];
-                    dev.F_SerIP = respPai.sCommParam.rgSerIP[0] + "." + respPai.sCommParam.rgSerIP[1] + "." + respPai.sCommParam.rgSerIP[2] + "." + respPai.sCommParam.rgSerIP[3];
-                    dev.F_SerPort = respPai.sCommParam.wSerPort;
-                    dev.F_WifiName = System.Text.Encoding.Default.GetString(respPai.sCommParam.rgWifiName).TrimEnd(new char[] { '\0' });
-                    dev.F_WifiPWD = System.Text.Encoding.Default.GetString(respPai.sCommParam.rgWifiPWD).TrimEnd(new char[] { '\0' });
-                    dev.F_EnableGprsNet = respPai.sCommParam.uEnableGprsNet;
+                    dev.F_DevId = ConvertHelper.BytesToHexString(respPack.head.rgTermSN);
+                    dev.F_TermType = respPack.head.uTermType;
+                    dev.F_DoorType = respPack.uDoorType;
+                    dev.F_TermId = (int)respPack.sCommParam.dwTermID;
+                    dev.F_OnlineWay = respPack.sCommParam.uOnlineWay;
+                    dev.F_EnableDhcp = respPack.sCommParam.uEnableDhcp;
+                    dev.F_IP = respPack.sCommParam.rgIPAddress[0] + "." + respPack.sCommParam.rgIPAddress[1] + "." + respPack.sCommParam.rgIPAddress[2] + "." + respPack.sCommParam.rgIPAddress[3]; ;
+                    dev.F_Subnet = respPack.sCommParam.rgSubnetAddress[0] + "." + respPack.sCommParam.rgSubnetAddress[1] + "." + respPack.sCommParam.rgSubnetAddress[2] + "." + respPack.sCommParam.rgSubnetAddress[3];
+                    dev.F_Gateway = respPack.sCommParam.rgDefaultGateway[0] + "." + respPack.sCommParam.rgDefaultGateway[1] + "." + respPack.sCommParam.rgDefaultGateway[2] + "." + respPack.sCommParam.rgDefaultGateway[3];
+                    dev.F_SerIP = respPack.sCommParam.rgSerIP[0] + "." + respPack.sCommParam.rgSerIP[1] + "." + respPack.sCommParam.rgSerIP[2] + "." + respPack.sCommParam.rgSerIP[3];
+                    dev.F_SerPort = respPack.sCommParam.wSerPort;
+                    dev.F_WifiName = System.Text.Encoding.Default.GetString(respPack.sCommParam.rgWifiName).TrimEnd(new char[] { '\0' });
+                    dev.F_WifiPWD = System.Text.Encoding.Default.GetString(respPack.sCommParam.rgWifiPWD).TrimEnd(new char[] { '\0' });
+                    dev.F_EnableGprsNet = respPack.sCommParam.uEnableGprsNet;
 
                     bool isExsit = false;
                     foreach (NetDevice t in devList)
@@ -475,8 +475,8 @@ namespace BelreTra.ProxyService
                         continue;
 
                     LogHelper.WriteLogInfo("配置设备: " + point.Address + " " + ConvertHelper.BytesToHexString(buff));
-                    RespConfigDevicePack respPai = (RespConfigDevicePack)ConvertObject.BytesToStruct(buff, typeof(RespConfigDevicePack));
-                    RespCode = respPai.head.wRespCode;
+                    RespConfigDevicePack respPack = (RespConfigDevicePack)ConvertObject.BytesToStruct(buff, typeof(RespConfigDevicePack));
+                    RespCode = respPack.head.wRespCode;
                     break;
                 }
                 catch (System.Exception)
@@ -516,8 +516,8 @@ namespace BelreTra.ProxyService
                         continue;
 
                     LogHelper.WriteLogInfo("初始化设备: " + point.Address + " " + ConvertHelper.BytesToHexString(buff));
-                    RespInitDevicePack respPai = (RespInitDevicePack)ConvertObject.BytesToStruct(buff, typeof(RespInitDevicePack));
-                    RespCode = respPai.head.wRespCode;
+                    RespInitDevicePack respPack = (RespInitDevicePack)ConvertObject.BytesToStruct(buff, typeof(RespInitDevicePack));
+                    RespCode = respPack.head.wRespCode;
                     break;
                 }
                 catch (System.Exception)

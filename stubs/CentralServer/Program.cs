@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using BelreTra.UsbProtocol.Protocol;
 using BelreTra.UsbProtocol.Protocol.Proxy;
 using BelreTra.Util;
 
@@ -35,8 +36,8 @@ namespace BelreTra.CentralServer
                 byte[] data;
                 switch (parts[0])
                 {
-                    case "pos": devType = 200; data = Encoding.UTF8.GetBytes(parts[1]); break;
-                    case "mj": devType = 210; data = Encoding.UTF8.GetBytes(parts[1]); break;
+                    case "pos": devType = DefineTermType.MSG_POS_REAL; data = Encoding.UTF8.GetBytes(parts[1]); break;
+                    case "mj": devType = DefineTermType.MSG_MJ_REAL; data = Encoding.UTF8.GetBytes(parts[1]); break;
                     case "fc": devType = 1; data = ConvertHelper.HexStringToBytes(parts[1].Replace(" ", "")); break;
                     default: Console.WriteLine("usage: pos <json> | mj <json> | fc <hex>"); continue;
                 }
