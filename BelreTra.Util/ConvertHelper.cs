@@ -168,10 +168,10 @@ namespace BelreTra.Util
 
 
         /// <summary> 
-        /// 10进制转BCD۰ 
+        /// 10进制转BCD 
         /// </summary> 
-        /// <param name="b">10进制数据۰</param> 
-        /// <returns>BCD数据۰</returns> 
+        /// <param name="b">10进制数据</param> 
+        /// <returns>BCD数据</returns> 
         public static byte ByteToBCD(byte b)
         {
             // Valid only for 0 to 99. For example, 45 gives 0x45. Larger values overflow the high
@@ -181,10 +181,10 @@ namespace BelreTra.Util
             return (byte)((temp1 << 4) | temp2);
         }
         /// <summary> 
-        /// BCD转10进制۰ 
+        /// BCD转10进制 
         /// </summary> 
-        /// <param name="b">BCD数据۰</param> 
-        /// <returns>10进制数据۰</returns> 
+        /// <param name="b">BCD数据</param> 
+        /// <returns>10进制数据</returns> 
         public static byte BCDToByte(byte b)
         {
             // 0x45 gives 45. Nibbles above 9 are not rejected.
@@ -324,8 +324,7 @@ namespace BelreTra.Util
         public static byte[] Int32ToBytes(uint num)
         {
             // Machine byte order. On x86/x64, 1 gives 01 00 00 00.
-            byte[] bytes = BitConverter.GetBytes(num);
-            return bytes;
+            return BitConverter.GetBytes(num);
         }
         /// <summary>
         /// 将uint16转换为byte数组
@@ -334,8 +333,7 @@ namespace BelreTra.Util
         /// <returns>byte数组</returns>
         public static byte[] Int16ToBytes(ushort num)
         {
-            byte[] bytes = BitConverter.GetBytes(num);
-            return bytes;
+            return BitConverter.GetBytes(num);
         }
         #endregion
         #endregion
