@@ -66,8 +66,7 @@ namespace BelreTra.Util
             // do not repeat the same suffix.
             string strRnd = rad.Next(1000, 10000).ToString();
 
-            string strCode = DateTime.Now.ToString("yyyyMMddHHmmss") + strRnd;
-            return strCode;
+            return DateTime.Now.ToString("yyyyMMddHHmmss") + strRnd;
         }
 
 
@@ -124,8 +123,7 @@ namespace BelreTra.Util
                 return "";
             // Length must be between 0 and str.Length, or Substring throws. For example, "ABCDE"
             // with 2 gives "ABC".
-            str = str.Substring(0, str.Length - Length);
-            return str;
+            return str.Substring(0, str.Length - Length);
         }
 
 
@@ -163,8 +161,7 @@ namespace BelreTra.Util
             // ff,是两位毫秒的意思
             //DateTime.Now.ToString("yyMMddHHmmssff") 得出日期编号；
             // new Random(Guid.NewGuid().GetHashCode()).Next(1, 10000).ToString("0000") 得出一个四位随机数；
-            long strRet = long.Parse(DateTime.Now.ToString("yyMMddHHmmssff") + new Random(Guid.NewGuid().GetHashCode()).Next(1, 10000).ToString("0000"));
-            return strRet;
+            return long.Parse(DateTime.Now.ToString("yyMMddHHmmssff") + new Random(Guid.NewGuid().GetHashCode()).Next(1, 10000).ToString("0000"));
         }
         #endregion
 

@@ -50,9 +50,8 @@ namespace BelreTra.Util
         public static bool UpdateOrCreateConnectionString(string configurationFile, string name, string connectionString, string providerName)
         {
             bool result = false;
-            string path = string.Empty;
             // configurationFile is appended directly to the application base directory.
-            path = AppDomain.CurrentDomain.BaseDirectory + configurationFile;
+            string path = AppDomain.CurrentDomain.BaseDirectory + configurationFile;
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;

@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading.Tasks;
 
 namespace BelreTra.Util
 {
@@ -62,8 +61,7 @@ namespace BelreTra.Util
                 body.Headers.ContentType = MediaTypeHeaderValue.Parse("application/json");
                 // Blocking on .Result can deadlock under a synchronization context. Any status is
                 // accepted and its body returned, and failures surface as AggregateException.
-                Task<string> response = httpClient.PostAsync(url, body).Result.Content.ReadAsStringAsync();
-                return response.Result;
+                return httpClient.PostAsync(url, body).Result.Content.ReadAsStringAsync().Result;
             }
         }
         public static string Post(string url, byte[] req)
@@ -72,8 +70,7 @@ namespace BelreTra.Util
             {
                 var body = new ByteArrayContent(req);
                 // The byte body is sent with no Content-Type header.
-                Task<string> response = httpClient.PostAsync(url, body).Result.Content.ReadAsStringAsync();
-                return response.Result;
+                return httpClient.PostAsync(url, body).Result.Content.ReadAsStringAsync().Result;
             }
         }
 
@@ -81,8 +78,7 @@ namespace BelreTra.Util
         {
             using (HttpClient httpClient = CreateHttpClient(url))
             {
-                Task<string> response = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync();
-                return response.Result;
+                return httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
             }
         }
     }

@@ -63,7 +63,7 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
         private const UInt32 FILE_SHARE_WRITE = 0x00000002;
         private const Int32 OPEN_EXISTING = 3;
         private const Int32 INVALID_HANDLE_VALUE = -1;
-        private const Int32 FILE_ATTRIBUTE_NoRMAL = 0x00000080;
+        private const Int32 FILE_ATTRIBUTE_NORMAL = 0x00000080;
         private const Int32 FILE_FLAG_DELETE_ON_CLOSE = 0x04000000;
         private const Int32 FILE_FLAG_OVERLAPPED = 0x40000000;
 
@@ -318,12 +318,12 @@ namespace BelreTra.UsbProtocol.Protocol.UsbDev
             // by a new 1024-byte array.
             if (bo != 0)
             {
-                respbuf = new byte[0x400];
-                Marshal.Copy(TScsiIoControl.sptd.DataBuffer, respbuf, 0, 0x400);
+                respbuf = new byte[lBufferSizeRead];
+                Marshal.Copy(TScsiIoControl.sptd.DataBuffer, respbuf, 0, lBufferSizeRead);
             }
             Marshal.FreeHGlobal(TScsiIoControl.sptd.DataBuffer);
 
-            return (bo == 0) ? false : true;
+            return bo != 0;
         }
 
         /// <summary>

@@ -30,8 +30,7 @@ namespace BelreTra.Util.Security
                     Byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
                     aes.Clear();
                     aes.Dispose();
-                    string resultstring = ConvertHelper.BytesToHexString(resultArray);
-                    return resultstring;
+                    return ConvertHelper.BytesToHexString(resultArray);
                 }
             }
         }

@@ -404,8 +404,7 @@ namespace PrintHelper.MediaLib
         /// <returns></returns>
         public bool Open()
             {
-            bool result = Open(ReceiveTimeOutBytes);
-            return result;
+            return Open(ReceiveTimeOutBytes);
             }
 
         /// <summary>

@@ -92,8 +92,7 @@ namespace PrintHelper.MediaLib
         #region override
         public override string ToString()
             {
-            string str = ((ISupportStringParameter)this).GetParameterString();
-            return str;
+            return ((ISupportStringParameter)this).GetParameterString();
             }
 
         /// <summary>
