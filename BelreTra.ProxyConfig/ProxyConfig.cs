@@ -1,5 +1,4 @@
 using System;
-using System.Drawing.Printing;
 using System.Windows.Forms;
 using System.ServiceProcess;
 using BelreTra.Util;
@@ -171,7 +170,6 @@ namespace BelreTra.ProxyConfig
         //获取系统中的默认打印机
         private void btnGetDefaultPrintName_Click(object sender, EventArgs e)
         {
-            PrintDocument PrintDoc = new PrintDocument();
             String name = PrinterHelper.GetDefaultPrinter();
             // An empty name means no default printer was found; the old name in the box is kept.
             if (name.Length == 0)
@@ -205,9 +203,9 @@ namespace BelreTra.ProxyConfig
 
         private void btnSetNetDev_Click(object sender, EventArgs e)
         {
-            using (Search seach = new Search())
+            using (Search search = new Search())
             {
-                seach.ShowDialog();
+                search.ShowDialog();
             }
         }
     }
