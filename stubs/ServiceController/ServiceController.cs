@@ -1,5 +1,7 @@
 // Stands in for System.ServiceProcess.ServiceController, which Mono on Linux does not implement (no Windows SCM):
 // "ProxyService" is BelreTra.ProxyService.exe run by mono-service, whose pid is kept in ProxyService.lock beside it.
+// As under the service manager, it is Running only once OnStart has returned: mono-service starts catching SIGTERM
+// just after that, and until then the live service is StartPending.
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -8,7 +10,7 @@ namespace System.ServiceProcess
 {
     public enum ServiceControllerStatus
     {
-        Stopped = 1, Running = 4
+        Stopped = 1, StartPending = 2, Running = 4
     }
 
     public class ServiceController
@@ -86,7 +88,32 @@ namespace System.ServiceProcess
 
         private ServiceControllerStatus LiveStatus()
         {
-            return LivePid() != 0 ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped;
+            int pid = LivePid();
+            if (pid == 0)
+            {
+                return ServiceControllerStatus.Stopped;
+            }
+            return CatchesSigterm(pid) ? ServiceControllerStatus.Running : ServiceControllerStatus.StartPending;
+        }
+
+        // Bit 15 (SIGTERM) of the caught-signal mask in /proc/<pid>/status; a process that has just quit counts as not catching it.
+        private static bool CatchesSigterm(int pid)
+        {
+            try
+            {
+                foreach (string line in File.ReadAllLines("/proc/" + pid + "/status"))
+                {
+                    if (line.StartsWith("SigCgt:"))
+                    {
+                        return (Convert.ToUInt64(line.Substring(7).Trim(), 16) & 0x4000) != 0;
+                    }
+                }
+                return false;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         // Pid from the lock file if that process lives and is this service (a stale lock file or a reused pid counts as stopped).
